@@ -1,0 +1,10 @@
+namespace ChromaBroadcasterLib.Common
+{
+    /// <summary>
+    /// Lets callers re-apply broadcaster lighting without taking the whole manager.
+    /// </summary>
+    public interface IChromaBroadcasterSettingsManager
+    {
+        void RefreshChromaBroadcasterSettings();
+    }
+}
