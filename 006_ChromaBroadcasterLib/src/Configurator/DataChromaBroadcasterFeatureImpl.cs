@@ -1,7 +1,8 @@
 namespace ChromaBroadcasterLib.Configurator
 {
-    using Common.Internal;
-    using Common.ProfileLib;
+    using global::Common.Internal;
+    using global::Common.ProfileLib;
+    using global::Common.Configurator;
     using Contract.Common;
     using Contract.ChromaBroadcasterLib;
     using Contract.LedBrightnessRegionLib;
@@ -260,7 +261,7 @@ namespace ChromaBroadcasterLib.Configurator
             {
                 // If the broadcaster cannot be read, this returns false before anything is
                 // renamed, including the profile itself.
-                if (_manager.GetChromaBroadcaster(out ChromaBroadcaster chromaBroadcasterDevice) == false)
+                if (_manager.GetChromaBroadcaster(out Contract.ChromaBroadcasterLib.ChromaBroadcaster chromaBroadcasterDevice) == false)
                 {
                     return false;
                 }
@@ -329,7 +330,7 @@ namespace ChromaBroadcasterLib.Configurator
                 {
                     // A false return here means the profile already exists but has no
                     // per-application brightness or power records.
-                    if (_manager.GetChromaBroadcaster(out ChromaBroadcaster chromaBroadcasterDevice) == false)
+                    if (_manager.GetChromaBroadcaster(out Contract.ChromaBroadcasterLib.ChromaBroadcaster chromaBroadcasterDevice) == false)
                     {
                         return false;
                     }
@@ -464,7 +465,7 @@ namespace ChromaBroadcasterLib.Configurator
                 Profile backupItem = item;
                 if (_profileResolver.Duplicate(ref item))
                 {
-                    if (_manager.GetChromaBroadcaster(out ChromaBroadcaster chromaBroadcasterDevice) == false)
+                    if (_manager.GetChromaBroadcaster(out Contract.ChromaBroadcasterLib.ChromaBroadcaster chromaBroadcasterDevice) == false)
                     {
                         return false;
                     }
@@ -521,7 +522,7 @@ namespace ChromaBroadcasterLib.Configurator
                 // application and one power record, and their results are ignored.
                 if (_profileResolver.Import(ref item))
                 {
-                    if (_manager.GetChromaBroadcaster(out ChromaBroadcaster chromaBroadcasterDevice) == false)
+                    if (_manager.GetChromaBroadcaster(out Contract.ChromaBroadcasterLib.ChromaBroadcaster chromaBroadcasterDevice) == false)
                     {
                         return false;
                     }

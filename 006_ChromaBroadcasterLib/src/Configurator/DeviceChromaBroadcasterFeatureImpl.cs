@@ -1,6 +1,6 @@
 namespace ChromaBroadcasterLib.Configurator
 {
-    using Common.Internal;
+    using global::Common.Internal;
     using Contract.Feature;
     using Contract.Feature.Mode;
     using Contract.LedBrightnessRegionLib;
