@@ -9,8 +9,8 @@ using ChromaApps.ModelLib;
 using Contract.ChromaSDKLib;
 using System.Windows.Input;
 using ChromaConnect.Common;
-using Razer.Synapse3.Common;
-using Razer.Synapse3.Logging;
+using Ixtelin.Synapse3.Common;
+using Ixtelin.Synapse3.Logging;
 
 namespace ChromaAppsControlLib
 {

@@ -97,6 +97,7 @@ namespace ChromabroadcasterLib
             TbPluginSubMenu.SelectedIndex = -1;
             SwitchOffLightingControl?.Unload();
             LightingEffectsControl?.Unload();
+            objChromaBroadcasterVM.UnLoadedCommand.Execute(null);
         }
 
         private void UtilityFunctionsLanguageChange()

@@ -1,5 +1,5 @@
 using Contract.ChromaBroadcasterLib;
-using Razer.Synapse3.Common;
+using Ixtelin.Synapse3.Common;
 using System.Drawing;
 
 namespace ChromaBroadcaster.ModelLib

@@ -20,7 +20,10 @@ using ChromaBroadcasterLib;
 using ChromaBroadcasterLib.Hub;
 using SimpleInjector;
 using SimpleInjector.Integration.WebApi;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
 
 namespace ServiceHost
 {
@@ -36,6 +39,9 @@ namespace ServiceHost
             Register(container, appsFile, dataFolder);
             new ChromaBroadcasterHubPackage().RegisterServices(container);
             container.Register<ChromaBroadcasterHub>();
+            // Controllers come from the service module only: other assemblies loaded in the process
+            // (the UI's WPF ones) do not load their types under Mono.
+            config.Services.Replace(typeof(IAssembliesResolver), new ModuleAssemblies());
             container.RegisterWebApiControllers(config);
             container.Verify();
             return container;
@@ -69,6 +75,14 @@ namespace ServiceHost
             container.RegisterCollection<IDeviceFeatureResolver<FeatureMode>>(new[] { new DeviceFeatureResolver<FeatureMode>() });
             container.RegisterCollection<IDeviceFeatureResolver<LedPowerState>>(new[] { new DeviceFeatureResolver<LedPowerState>() });
             container.RegisterCollection<IDeviceFeatureResolver<LedBrightnessRegion>>(new[] { new DeviceFeatureResolver<LedBrightnessRegion>() });
+        }
+    }
+
+    internal sealed class ModuleAssemblies : IAssembliesResolver
+    {
+        public ICollection<Assembly> GetAssemblies()
+        {
+            return new[] { typeof(ChromaBroadcasterHubPackage).Assembly };
         }
     }
 }

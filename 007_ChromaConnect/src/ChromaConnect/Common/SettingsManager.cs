@@ -1,6 +1,6 @@
 using System;
-using Razer.Synapse3.Logging;
-using Razer.Synapse3.Common;
+using Ixtelin.Synapse3.Logging;
+using Ixtelin.Synapse3.Common;
 
 namespace ChromaConnect.Common
 {

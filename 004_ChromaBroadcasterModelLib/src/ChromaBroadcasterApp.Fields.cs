@@ -1,0 +1,11 @@
+namespace ChromaBroadcaster.ModelLib
+{
+    public partial class ChromaBroadcasterApp
+    {
+        private uint id;
+        private bool isEnabled;
+        private string appName;
+        private string appPath;
+        private bool isAppBroadcasting;
+    }
+}
