@@ -48,6 +48,10 @@ namespace ChromaBroadcaster.Tests
                     tab.ChromaConnectAppStateChangedCommand.Execute(2u);
                     Assert.True(await Until(() => Get().Apps.Single(a => a.ID == 2).State == (uint)APP_STATE.STREAMING));
 
+                    vm.SelectedTabIndex = 0;
+                    vm.SelectedTabIndex = 1;
+                    Assert.Same(tab, vm.ChromaConnectDataContext);
+
                     await ChromaBroadcasterHubClient.Instance().Start();
                     File.WriteAllText(gamma, "");
                     ((ServiceHost.BroadcasterDevice)host.Get<IChromaBroadcasterDeviceDetection>()).ReportStatus(ChromaBroadcasterStatus.NEW_APP_LAUNCHED);
