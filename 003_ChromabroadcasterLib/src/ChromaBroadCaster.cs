@@ -142,9 +142,9 @@ namespace ChromabroadcasterLib
            
             if (ChromaConnectDataContext != null)
             {
-                // Disposed but kept in the field, so the next devices-tab visit calls OnLoad on
-                // this disposed instance.
+                // Cleared after disposal, so the next devices-tab visit builds a new one.
                 ChromaConnectDataContext.Dispose();
+                ChromaConnectDataContext = null;
             }
         }
     }

@@ -14,7 +14,8 @@ namespace ChromaBroadcaster.Tests
     [Collection(ServiceAddressCollection.Name)]
     public class UiConnectTabTests
     {
-        // U2: tab 1 lists the device's apps whose executable exists; the toggles change the device; a device status reloads the list.
+        // U2: tab 1 lists the device's apps whose executable exists; the toggles change the device; a device status reloads the list;
+        // after the page unloads, tab 1 builds a new view model that works against the service.
         [Fact]
         public async Task ConnectTabListsTogglesAndReloadsThroughTheService()
         {
@@ -56,6 +57,18 @@ namespace ChromaBroadcaster.Tests
                     File.WriteAllText(gamma, "");
                     ((ServiceHost.BroadcasterDevice)host.Get<IChromaBroadcasterDeviceDetection>()).ReportStatus(ChromaBroadcasterStatus.NEW_APP_LAUNCHED);
                     Assert.True(await Until(() => tab.AppList.ToArray().Any(a => a.Id == 3)));
+
+                    // The page unloads (MainControl resets the tab, then runs UnLoadedCommand) and loads again.
+                    vm.SelectedTabIndex = -1;
+                    vm.UnLoadedCommand.Execute(null);
+                    vm.SelectedTabIndex = 0;
+                    vm.SelectedTabIndex = 1;
+                    var reloaded = vm.ChromaConnectDataContext;
+                    Assert.NotSame(tab, reloaded);
+                    Assert.Equal(new uint[] { 1, 2, 3 }, reloaded.AppList.Select(a => a.Id).OrderBy(id => id));
+                    reloaded.AppList.Single(a => a.Id == 2).IsEnabled = false;
+                    reloaded.ChromaConnectAppStateChangedCommand.Execute(2u);
+                    Assert.True(await Until(() => Get().Apps.Single(a => a.ID == 2).State == (uint)APP_STATE.DISABLED));
                 }
                 finally
                 {
