@@ -16,6 +16,22 @@ namespace Ixtelin.Synapse3.Common
 
         public event Func<Task> OnChromSDKAppUpdated;
         public event Action<string> OnAppNotify;
+
+        /// <summary>
+        /// Host side: tells the UI that the SDK app list changed.
+        /// </summary>
+        public void RaiseChromSDKAppUpdated()
+        {
+            OnChromSDKAppUpdated?.Invoke();
+        }
+
+        /// <summary>
+        /// Host side: passes on an app notification by its name, such as SwitchChromaVisualizerOn.
+        /// </summary>
+        public void RaiseAppNotify(string name)
+        {
+            OnAppNotify?.Invoke(name);
+        }
     }
 }
 

@@ -1,8 +1,9 @@
-// Stand-in for the host UI's client of the service's SDK app list: the list lives in this stand-in, shared by its instances.
+// Stand-in for the host UI's client of the service's SDK app list: the host publishes the list here, shared by the instances.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Ixtelin.Synapse3.Common;
 
 namespace Contract.ChromaSDKLib
 {
@@ -18,7 +19,17 @@ namespace Contract.ChromaSDKLib
     public class ChromaSDKClient : IChromaSDKClient, IDisposable
     {
         private static readonly object sync = new object();
-        private static readonly ChromaSDK sdk = new ChromaSDK();
+        private static ChromaSDK sdk = new ChromaSDK();
+
+        /// <summary>
+        /// Host side: publishes the whole SDK app list and raises the SDK update event.
+        /// </summary>
+        public static void PublishList(ChromaSDK list)
+        {
+            lock (sync)
+                sdk = System.ObjectExtensions.Copy(list);
+            ApplicationEventsClient.getInstance().RaiseChromSDKAppUpdated();
+        }
 
         public Task<ChromaSDK> GetList()
         {
@@ -39,14 +50,16 @@ namespace Contract.ChromaSDKLib
                 if (app == null)
                     return false;
                 app.Enabled = enabled;
-                return true;
             }
+            ApplicationEventsClient.getInstance().RaiseChromSDKAppUpdated();
+            return true;
         }
 
         public Task<bool> SetGlobalState(bool enabled)
         {
             lock (sync)
                 sdk.GlobalEnabled = enabled;
+            ApplicationEventsClient.getInstance().RaiseChromSDKAppUpdated();
             return Task.FromResult(true);
         }
 
@@ -58,8 +71,9 @@ namespace Contract.ChromaSDKLib
             lock (sync)
             {
                 sdk.ChromaApplications = sdk.ChromaApplications.OrderBy(a => ids.IndexOf(a.Id) < 0 ? int.MaxValue : ids.IndexOf(a.Id)).ToList();
-                return true;
             }
+            ApplicationEventsClient.getInstance().RaiseChromSDKAppUpdated();
+            return true;
         }
 
         public void Dispose()

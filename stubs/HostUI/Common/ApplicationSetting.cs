@@ -1,5 +1,7 @@
-// Stand-in for the host UI's application settings: culture, dictionaries, filters, current device and profile.
+// Stand-in for the host UI's application settings: culture, dictionaries, filters (read back from what UpdateSetting saved), current device and profile.
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using Contract.Common;
 
 namespace Ixtelin.Synapse3.Common
@@ -13,10 +15,26 @@ namespace Ixtelin.Synapse3.Common
             return _instance;
         }
 
+        public ApplicationSetting()
+        {
+            if (File.Exists(UtilityFunctions.SettingsFile))
+                JsonConvert.PopulateObject(File.ReadAllText(UtilityFunctions.SettingsFile), this);
+        }
+
         public string CurrentCulture { get; set; } = "en-US";
-        public Dictionary<string, string> EnglishDictionary { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The host's English strings for the keys the module reads.
+        /// </summary>
+        public Dictionary<string, string> EnglishDictionary { get; set; } = new Dictionary<string, string>
+        {
+            { "optionAll", "All" },
+            { "optionApps", "Apps" },
+            { "optionGames", "Games" },
+            { Constants.IXTELIN_CHROMABROADCASTER_MODULE, "Chroma Broadcaster" }
+        };
         public Dictionary<string, string> OthersDictionary { get; set; } = new Dictionary<string, string>();
-        public string ChromaAppsFilterValue { get; set; }
+        public string ChromaAppsFilterValue { get; set; } = "All";
         public bool ShowDisabledApps { get; set; }
         public bool ShowCompatibleApps { get; set; }
         public bool WindowsHighContrastTheme { get; set; }

@@ -18,6 +18,22 @@ namespace Ixtelin.Synapse3.Common
         public static event Action LanguageChange;
 
         /// <summary>
+        /// Host side: switches the UI to another language with its strings, then raises LanguageChange.
+        /// </summary>
+        public static void ChangeLanguage(string culture, Dictionary<string, string> strings)
+        {
+            ApplicationSetting setting = ApplicationSetting.GetApplicationSettingInstance();
+            setting.CurrentCulture = culture;
+            setting.OthersDictionary = strings;
+            LanguageChange?.Invoke();
+        }
+
+        /// <summary>
+        /// The file that UpdateSetting writes and ApplicationSetting reads back.
+        /// </summary>
+        internal static string SettingsFile => Path.Combine(GetUISettingsPath(), "ApplicationSetting.json");
+
+        /// <summary>
         /// The host UI's settings folder, created when missing.
         /// </summary>
         public static string GetUISettingsPath()
@@ -91,7 +107,7 @@ namespace Ixtelin.Synapse3.Common
         public static void UpdateSetting()
         {
             ApplicationSetting setting = ApplicationSetting.GetApplicationSettingInstance();
-            File.WriteAllText(Path.Combine(GetUISettingsPath(), "ApplicationSetting.json"), JsonConvert.SerializeObject(new
+            File.WriteAllText(SettingsFile, JsonConvert.SerializeObject(new
             {
                 setting.ChromaAppsFilterValue,
                 setting.ShowDisabledApps,
