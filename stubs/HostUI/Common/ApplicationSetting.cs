@@ -17,8 +17,9 @@ namespace Ixtelin.Synapse3.Common
 
         public ApplicationSetting()
         {
-            if (File.Exists(UtilityFunctions.SettingsFile))
-                JsonConvert.PopulateObject(File.ReadAllText(UtilityFunctions.SettingsFile), this);
+            string file = UtilityFunctions.SettingsFile;
+            if (File.Exists(file))
+                JsonConvert.PopulateObject(File.ReadAllText(file), this);
         }
 
         public string CurrentCulture { get; set; } = "en-US";
