@@ -57,7 +57,7 @@ namespace Contract.ChromaBroadcasterLib
         #region IEQUATABLE
         public override int GetHashCode()
         {
-            return (19 * 87 + State.GetHashCode()) * 87 + Apps.GetHashCode();
+            return (19 * 87 + State.GetHashCode()) * 87 + Apps.Aggregate(19, (hash, app) => hash * 87 + app.GetHashCode());
         }
 
         public override bool Equals(object obj)

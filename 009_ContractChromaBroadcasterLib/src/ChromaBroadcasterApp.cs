@@ -6,8 +6,7 @@ namespace Contract.ChromaBroadcasterLib
 {
     /// <summary>
     /// One broadcasting app. The constructor sets every string to empty rather than null, which the
-    /// Equals and GetHashCode methods rely on because they call members on Name and the other
-    /// fields.
+    /// Equals and GetHashCode methods rely on because they call members on Name.
     /// </summary>
     [Serializable]
     [DataContract]
@@ -96,14 +95,12 @@ namespace Contract.ChromaBroadcasterLib
 
         #region IEQUATABLE
         /// <summary>
-        /// Combines all eight fields by multiplying by 87 and adding each field's hash. It throws
-        /// if any string field is null.
+        /// Combines Name and ID, the fields Equals compares, by multiplying by 87 and adding each
+        /// field's hash. It throws if Name is null.
         /// </summary>
         public override int GetHashCode()
         {
-            return (((((((19 * 87 + Name.GetHashCode()) * 87 + Description.GetHashCode()) * 87 +
-                  Path.GetHashCode()) * 87 + Author.GetHashCode()) * 87 + Contact.GetHashCode()) * 87 +
-                  ID.GetHashCode()) * 87 + IsBroadcasting.GetHashCode()) * 87 + State.GetHashCode();
+            return (19 * 87 + Name.GetHashCode()) * 87 + ID.GetHashCode();
         }
 
         public override bool Equals(object obj)

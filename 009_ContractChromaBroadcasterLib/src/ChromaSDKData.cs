@@ -35,7 +35,8 @@ namespace Contract.ChromaBroadcasterLib
         #region IEQUATABLE
         public override int GetHashCode()
         {
-            return (19 * 87 + ChromaSDKApps.GetHashCode()) * 87 + ChromaBroadcasterApps.GetHashCode();
+            return (19 * 87 + ChromaSDKApps.Aggregate(19, (hash, app) => hash * 87 + app.GetHashCode())) * 87 +
+                   ChromaBroadcasterApps.Aggregate(19, (hash, app) => hash * 87 + app.GetHashCode());
         }
 
         /// <summary>

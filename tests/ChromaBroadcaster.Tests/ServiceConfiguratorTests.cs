@@ -62,9 +62,11 @@ namespace ChromaBroadcaster.Tests
                 Assert.Equal(1, ((DataFeatureResolver<LedPowerSettings>)Only<IDataFeatureResolver<LedPowerSettings>>(host)).Count);
 
                 Run(host, FeatureOperation.Set, new LedPowerSettings { Profile = one, IdleTimeout = 300 });
+                Run(host, FeatureOperation.Set, new LedBrightnessRegion { Profile = one, RegionId = 2, Brightness = 40 });
                 Profile two = Run(host, FeatureOperation.Duplicate, one).Item;
                 Assert.NotEqual(one.Guid, two.Guid);
                 Assert.Equal(300u, Run(host, FeatureOperation.Get, new LedPowerSettings { Profile = two }).Item.IdleTimeout);
+                Assert.Equal(40u, Run(host, FeatureOperation.Get, new LedBrightnessRegion { Profile = two, RegionId = 2 }).Item.Brightness);
 
                 Run(host, FeatureOperation.Set, two);
                 Assert.Equal(two.Guid, Active(host).Guid);

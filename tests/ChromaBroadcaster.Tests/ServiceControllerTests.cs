@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -23,6 +24,9 @@ namespace ChromaBroadcaster.Tests
         }
 
         private static JObject GetBroadcaster(ServiceTestHost host) => JObject.Parse(Body(Send(host, HttpMethod.Get, "get")));
+
+        private static Contract.ChromaBroadcasterLib.ChromaBroadcaster GetTyped(ServiceTestHost host) =>
+            GetBroadcaster(host).ToObject<Contract.ChromaBroadcasterLib.ChromaBroadcaster>();
 
         // S2: get returns the device's state and apps; a device that fails gives 500.
         [Fact]
@@ -56,9 +60,12 @@ namespace ChromaBroadcaster.Tests
         {
             using (var host = new ServiceTestHost())
             {
+                var before = GetTyped(host);
                 Assert.Equal("true", Body(Send(host, HttpMethod.Put, "putapp", "{\"Name\":\"Beta\",\"ID\":2,\"State\":1}")));
                 Assert.Equal("true", Body(Send(host, HttpMethod.Put, "putapp", "{\"Name\":\"Alpha\",\"ID\":1,\"State\":7}")));
                 Assert.Equal(new[] { 0, 1, 1 }, GetBroadcaster(host)["Apps"].Select(a => (int)a["State"]));
+                // Same global state and apps (by name and id), so equal, and one entry in a hash set.
+                Assert.Single(new HashSet<Contract.ChromaBroadcasterLib.ChromaBroadcaster> { before, GetTyped(host) });
 
                 var empty = Send(host, HttpMethod.Put, "putapp", "");
                 Assert.Equal(HttpStatusCode.OK, empty.StatusCode);

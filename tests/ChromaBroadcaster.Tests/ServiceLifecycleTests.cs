@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -82,6 +83,7 @@ namespace ChromaBroadcaster.Tests
                 }
                 Assert.Equal(new[] { "Alpha", "Beta" }, data.ChromaBroadcasterApps);
                 Assert.Equal(new[] { "Alpha", "Beta" }, data.ChromaSDKApps);
+                Assert.Single(new HashSet<ChromaSDKData> { data, JsonConvert.DeserializeObject<ChromaSDKData>(File.ReadAllText(file)) });
 
                 var storage = host.Get<IChromaBroadcasterStorage>();
                 var old = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);

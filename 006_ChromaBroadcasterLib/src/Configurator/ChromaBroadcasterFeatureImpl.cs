@@ -62,7 +62,7 @@ namespace ChromaBroadcasterLib.Configurator
 
         public bool Set(FeatureMode item)
         {
-            // Starts true, so CUSTOMIZE, unknown modes and playback failures still return true.
+            // Starts true, so CUSTOMIZE and unknown modes still return true.
             bool result = true;
             uint value = item.Mode;
             switch (value)
@@ -103,10 +103,11 @@ namespace ChromaBroadcasterLib.Configurator
                     break;
                 case ((uint)Contract.Feature.Mode.MODE.PLAYBACK_FIRMWARE):
                 case ((uint)Contract.Feature.Mode.MODE.PLAYBACK_DRIVER):
-                    // Playback modes go straight to the device; failure is only logged.
+                    // Playback modes go straight to the device; a failure is logged and returned.
                     if (_deviceImpl?.Set(item) != true)
                     {
                         this._logger.Error(string.Format("Failed to set FeatureMode {0} to device", item));
+                        result = false;
                     }
                     else
                     {

@@ -461,7 +461,8 @@ namespace ChromaBroadcasterLib.Configurator
             if (_profileResolver != null)
             {
                 // Keeps the reference passed in before the resolver replaces item through ref with
-                // the new copy, so the source profile's power settings can still be read.
+                // the new copy, so the source profile's brightness and power settings can still be
+                // read.
                 Profile backupItem = item;
                 if (_profileResolver.Duplicate(ref item))
                 {
@@ -476,9 +477,9 @@ namespace ChromaBroadcasterLib.Configurator
                         //// Configurator
                         ////
                         LedBrightnessRegion ledBrightnessRegion = new LedBrightnessRegion();
-                        // Brightness is read using item, which at this point is already the
-                        // duplicate rather than backupItem, and is then saved under the duplicate.
-                        ledBrightnessRegion.Profile = item;
+                        // Brightness is read from the source profile and then saved under the
+                        // duplicate, copying it across.
+                        ledBrightnessRegion.Profile = backupItem;
                         ledBrightnessRegion.RegionId = app.ID;
                         Get(ref ledBrightnessRegion);
 

@@ -66,8 +66,8 @@ namespace ChromaBroadcasterLib.Storage
 
         /// <summary>
         /// Merges the given app names into stored data: names already stored are skipped and the
-        /// file is rewritten only if something was added. Returns true once a path and filename
-        /// exist, even when the write fails.
+        /// file is rewritten only if something was added. Returns false when there is no path or
+        /// filename, or when the write fails.
         /// </summary>
         public bool Save(Contract.ChromaBroadcasterLib.ChromaSDKData data)
         {
@@ -110,6 +110,7 @@ namespace ChromaBroadcasterLib.Storage
                     if (!_server.Write<ChromaSDKData>(path, filename, readData))
                     {
                         _logger.Error("Failed to write ChromaSDKData to storage. - NEW");
+                        return false;
                     }
                 }
             }
@@ -118,6 +119,7 @@ namespace ChromaBroadcasterLib.Storage
                 if (!_server.Write<ChromaSDKData>(path, filename, data))
                 {
                     _logger.Error("Failed to write ChromaSDKData to storage. - NEW");
+                    return false;
                 }
             }
 
