@@ -182,7 +182,7 @@ namespace ChromaApps.ViewModelLib
         /// </summary>
         private void Initialize()
         {
-            _chromaSdkClient = new ChromaSDKClient();
+            _chromaSdkClient = _chromaSdkClient ?? new ChromaSDKClient();
             _applicationEventsClient.OnChromSDKAppUpdated += OnChromSDKAppUpdated;
             _applicationEventsClient.OnAppNotify += _applicationEventsClient_OnAppNotify;
             objChromaApps = new ChromaAppsModel();
@@ -193,7 +193,7 @@ namespace ChromaApps.ViewModelLib
             chromaAppsColorInfoFile = System.IO.Path.Combine(_utilityFunction.GetUISettingsPath(), "ChromaAppsColorInfo.txt");
             if (!File.Exists(chromaAppsColorInfoFile))
             {
-                File.Create(chromaAppsColorInfoFile);
+                File.Create(chromaAppsColorInfoFile).Dispose();
             }
             try
             {
@@ -202,10 +202,11 @@ namespace ChromaApps.ViewModelLib
                 // the assembly's own folder.
                 _urlObj = JsonConvert.DeserializeObject<Urls>(File.ReadAllText(System.IO.Path.Combine(Assembly.GetExecutingAssembly().Location, "../Urls.json")));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // If the file is missing or malformed, an empty Urls is used, so the Open commands
-                // pass whatever the default property values are.
+                // If the file is missing or malformed, this is logged and an empty Urls is used, so
+                // the Open commands pass whatever the default property values are.
+                _logger.Error("Exception: " + Environment.NewLine + ex.ToString());
                 _urlObj = new Urls();
             }
         }
@@ -281,9 +282,12 @@ namespace ChromaApps.ViewModelLib
             {
                 // Any failure, such as a missing path or a file with no icon, is logged and the
                 // app keeps no logo.
-                var image = Icon.ExtractAssociatedIcon(app.ExePath).ToBitmap();
-                app.AppLogo = BitmapToImageSource(image);
-                _logger.WriteLine($"Chroma Apps:{app.ExePath} and logo is {app.AppLogo}");
+                using (var icon = Icon.ExtractAssociatedIcon(app.ExePath))
+                using (var image = icon.ToBitmap())
+                {
+                    app.AppLogo = BitmapToImageSource(image);
+                    _logger.WriteLine($"Chroma Apps:{app.ExePath} and logo is {app.AppLogo}");
+                }
             }
             catch (Exception ex)
             {

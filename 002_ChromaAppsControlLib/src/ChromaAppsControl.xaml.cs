@@ -49,26 +49,35 @@ namespace ChromaAppsControlLib
 
         private void ChromaAppsControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            // The view model works through this client, so it is released with it.
+            ObjChromaAppsVM?.Dispose();
             chromaSDKClient?.Dispose();
             chromaSDKClient = null;
 
             UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
         }
-        private void ChromaAppsControl_Loaded(object sender, RoutedEventArgs e)
+        private async void ChromaAppsControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // After an unload the view model is built again with a new client, so it loads its list.
+            bool reload = chromaSDKClient == null && ObjChromaAppsVM != null;
             ReInitializeVariables();
+            if (reload)
+            {
+                await ObjChromaAppsVM.InitilizeChromaApps();
+            }
         }
 
         /// <summary>
         /// Called on every Loaded and from InitializeChromaApps. The client is rebuilt here because
-        /// Unloaded disposes it. The view model is created only once, so DataContext and the
-        /// ChromaAppsLoaded subscription survive unload/reload.
+        /// Unloaded disposes it, and the view model, released with it, is built again with the new
+        /// one, with DataContext and the ChromaAppsLoaded subscription.
         /// </summary>
         private void ReInitializeVariables()
         {
             if (chromaSDKClient == null)
             {
                 chromaSDKClient = new ChromaSDKClient();
+                ObjChromaAppsVM = null;
             }
             if (ObjChromaAppsVM == null)
             {
@@ -237,10 +246,6 @@ namespace ChromaAppsControlLib
                 else if (source is TextBlock)
                 {
                     ignorePopupClick = source.Tag?.ToString() == "IsViewPopupElement";
-                    // The TextBlock case returns before closing. A press on the button's label, or
-                    // on a radio/check caption, leaves the popup open, and viewOptions_Click then
-                    // refreshes the list.
-                    return;
                 }
                 else
                 {
@@ -564,19 +569,18 @@ namespace ChromaAppsControlLib
         }
 
         /// <summary>
-        /// Toggles Enabled on the displayed copy, then on the first AllChromaApps entry with the
-        /// same Title, then sends the new state to the SDK by Id. Matching by Title means an entry
-        /// with a duplicate title may not be the one updated. A list shown with Disabled unchecked
-        /// keeps the disabled row until the filter is applied again.
+        /// Toggles Enabled on the displayed copy, then on the AllChromaApps entry with the same Id,
+        /// then sends the new state to the SDK by Id. A list shown with Disabled unchecked keeps the
+        /// disabled row until the filter is applied again.
         /// </summary>
         private void DisableApp_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (((ChromaApp)((Border)sender).DataContext).Enabled == true)
             {
                 ((ChromaApp)((Border)sender).DataContext).Enabled = false;
-                if (ObjChromaAppsVM.AllChromaApps.Where(x => x.Title == ((ChromaApp)((Border)sender).DataContext).Title).FirstOrDefault() != null)
+                if (ObjChromaAppsVM.AllChromaApps.Where(x => x.Id == ((ChromaApp)((Border)sender).DataContext).Id).FirstOrDefault() != null)
                 {
-                    ObjChromaAppsVM.AllChromaApps.Where(x => x.Title == ((ChromaApp)((Border)sender).DataContext).Title).FirstOrDefault().Enabled = false;
+                    ObjChromaAppsVM.AllChromaApps.Where(x => x.Id == ((ChromaApp)((Border)sender).DataContext).Id).FirstOrDefault().Enabled = false;
                 }
                 chromaSDKClient.SetAppState(((ChromaApp)((Border)sender).DataContext).Id, false);
 
@@ -584,9 +588,9 @@ namespace ChromaAppsControlLib
             else
             {
                 ((ChromaApp)((Border)sender).DataContext).Enabled = true;
-                if (ObjChromaAppsVM.AllChromaApps.Where(x => x.Title == ((ChromaApp)((Border)sender).DataContext).Title).FirstOrDefault() != null)
+                if (ObjChromaAppsVM.AllChromaApps.Where(x => x.Id == ((ChromaApp)((Border)sender).DataContext).Id).FirstOrDefault() != null)
                 {
-                    ObjChromaAppsVM.AllChromaApps.Where(x => x.Title == ((ChromaApp)((Border)sender).DataContext).Title).FirstOrDefault().Enabled = true;
+                    ObjChromaAppsVM.AllChromaApps.Where(x => x.Id == ((ChromaApp)((Border)sender).DataContext).Id).FirstOrDefault().Enabled = true;
                 }
                 chromaSDKClient.SetAppState(((ChromaApp)((Border)sender).DataContext).Id, true);
             }

@@ -29,7 +29,7 @@ namespace ChromabroadcasterLib
         {
             InitializeComponent();
             // The handler is attached once here, though InitializeAndLoad can start the worker
-            // more than once.
+            // more than once, one run at a time.
             worker.DoWork += new DoWorkEventHandler(WorkerDoWork);
             this.Unloaded += new RoutedEventHandler(MainControlUnloaded);
             this.Loaded += MainControlLoaded;
@@ -38,6 +38,10 @@ namespace ChromabroadcasterLib
 
         private void InitializeAndLoad()
         {            
+            // A plug-in start while the constructor's load is still running leaves that load to
+            // finish.
+            if (worker.IsBusy)
+                return;
             // -1 marks a plain tab change rather than a back or forward step in navigation
             // history.
             IsBackForward = -1;
@@ -45,14 +49,16 @@ namespace ChromabroadcasterLib
             // Captures the UI thread's context, so this must run on the UI thread.
             objChromaBroadcasterVM = new ChromabroadcasterViewModel(System.Threading.SynchronizationContext.Current);
             this.DataContext = objChromaBroadcasterVM;
-            // The device lookup and profile fetch run off the UI thread; a second call while the
-            // worker is busy makes RunWorkerAsync throw.
+            // The device lookup and profile fetch run off the UI thread.
             worker.RunWorkerAsync();
         }
 
         private void MainControlLoaded(object sender, RoutedEventArgs e)
         {
             SetBottomProductBarText();
+            // Removes before adding, so a load after an unload that kept the handler attaches it
+            // once.
+            UtilityFunctions.LanguageChange -= UtilityFunctionsLanguageChange;
             UtilityFunctions.LanguageChange += UtilityFunctionsLanguageChange;
         }
 
@@ -118,7 +124,10 @@ namespace ChromabroadcasterLib
                 // Throws if no plugged device has product ID 0x302; the catch below logs it and
                 // the tabs stay unloaded.
                 ApplicationSetting._instance.CurrentDevice = ApplicationSetting._instance.PlugedDevices.FirstOrDefault(x => x.Product_ID == ChromaBroadcasterProductID).ConvertToDeviceInfo();
-                ApplicationSetting._instance.ActiveProfile = new ProfileControllerClient().GetActiveProfileByDeviceHandle(ApplicationSetting._instance.CurrentDevice.Handle);
+                using (ProfileControllerClient profileClient = new ProfileControllerClient())
+                {
+                    ApplicationSetting._instance.ActiveProfile = profileClient.GetActiveProfileByDeviceHandle(ApplicationSetting._instance.CurrentDevice.Handle);
+                }
                 // Control access has to go through the dispatcher; Invoke returns at the first
                 // await, so apps initialization can still be running after this line.
                 Dispatcher.Invoke(async () =>
@@ -154,24 +163,30 @@ namespace ChromabroadcasterLib
             if (sender is TabControl && (sender as TabControl).SelectedIndex != -1
                   && (this.DataContext as ChromabroadcasterViewModel)?.SelectedTabIndex != (sender as TabControl)?.SelectedIndex)
             {
-                // Setting the view model index can re-raise selection; the flag blocks re-entry.
-                // An exception below leaves it set and blocks later changes.
+                // Setting the view model index can re-raise selection; the flag blocks re-entry,
+                // and is cleared even when an exception below leaves the handler.
                 if (isLoading)
                     return;
 
                 isLoading = true;
-                UpdatePluginHistory();
-
-                string tabItemName = (TbPluginSubMenu.SelectedItem as TabItem).Name;
-                if (tabItemName == TabApps.Name)
+                try
                 {
-                    this.ChromaApps.UpdateSelectedViewOptionLanguage();
+                    UpdatePluginHistory();
+
+                    string tabItemName = (TbPluginSubMenu.SelectedItem as TabItem).Name;
+                    if (tabItemName == TabApps.Name)
+                    {
+                        this.ChromaApps.UpdateSelectedViewOptionLanguage();
+                    }
+
+                    (this.DataContext as ChromabroadcasterViewModel).SelectedTabIndex = (sender as TabControl).SelectedIndex;
+
+                    SetBottomProductBarText();
                 }
-
-                (this.DataContext as ChromabroadcasterViewModel).SelectedTabIndex = (sender as TabControl).SelectedIndex;
-
-                SetBottomProductBarText();
-                isLoading = false;
+                finally
+                {
+                    isLoading = false;
+                }
             }
         }
 
@@ -199,9 +214,8 @@ namespace ChromabroadcasterLib
             }
             catch (Exception ex)
             {
-                // This logging reads CurrentDevice.Name, so it throws as well if no current device
-                // was set.
-                RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice.Name + Environment.NewLine + "Stack Trace: " + Environment.NewLine + ex.StackTrace.ToString());
+                // The device name is empty in this log when no current device was set.
+                RzLogger.WriteLogs("Device Name: " + ApplicationSetting.GetApplicationSettingInstance().CurrentDevice?.Name + Environment.NewLine + "Stack Trace: " + Environment.NewLine + ex.StackTrace.ToString());
             }
         }
 

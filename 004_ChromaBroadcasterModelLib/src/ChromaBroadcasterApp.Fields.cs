@@ -6,6 +6,7 @@ namespace ChromaBroadcaster.ModelLib
         private bool isEnabled;
         private string appName;
         private string appPath;
+        private System.Drawing.Icon appIcon;
         private bool isAppBroadcasting;
     }
 }

@@ -81,9 +81,9 @@ namespace ChromaBroadcaster.ModelLib
             }
         }
         /// <summary>
-        /// Icon of the app
+        /// Icon of the app, extracted once for the current path
         /// </summary>
-        public System.Drawing.Icon AppIcon { get { return System.Drawing.Icon.ExtractAssociatedIcon(AppPath); } }
+        public System.Drawing.Icon AppIcon { get { return appIcon ?? (appIcon = System.Drawing.Icon.ExtractAssociatedIcon(AppPath)); } }
         /// <summary>
         /// Path of the app relevenat to the users system.
         /// </summary>
@@ -96,6 +96,7 @@ namespace ChromaBroadcaster.ModelLib
             set
             {
                 appPath = value;
+                appIcon = null;
                 OnPropertyChanged("AppPath");
                 // AppIcon has no setter and is computed from AppPath, so bindings to it refresh
                 // only when this notification is raised with the path change.

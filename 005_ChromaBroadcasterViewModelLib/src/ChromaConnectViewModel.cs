@@ -79,10 +79,11 @@ namespace ChromaBroadcaster.ViewModelLib
                 // Urls.json is read from beside the DLL.
                 _urlObj = JsonConvert.DeserializeObject<Urls>(File.ReadAllText(Path.Combine(Assembly.GetExecutingAssembly().Location, @"../Urls.json")));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any read or parse failure leaves an empty Urls, so the supported-devices URL can
-                // be null.
+                // Any read or parse failure is logged and leaves an empty Urls, so the
+                // supported-devices URL can be null.
+                Logger.WriteLine($"Exception reading Urls.json {ex}");
                 _urlObj = new Urls();
             }
 
@@ -115,9 +116,16 @@ namespace ChromaBroadcaster.ViewModelLib
             await chromaBroadcasterClient.SetChromaBroadcasterGlobalEnabledAsync(IsChromaBroadcasterEnabled);
         }
 
-        private void OnChromaConnectAppStateChanged(object obj)
+        private async void OnChromaConnectAppStateChanged(object obj)
         {
-            ChromaConnectAppStateChanged(obj);
+            try
+            {
+                await ChromaConnectAppStateChanged(obj);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLine($"Exception in ChromaConnectAppStateChanged {ex}");
+            }
         }
 
         private Task ChromaConnectAppStateChanged(object obj)
@@ -127,8 +135,7 @@ namespace ChromaBroadcaster.ViewModelLib
             if (chromaApp == null)
             {
                 Logger.WriteLine("No App found for id:" + obj);
-                // Returns null rather than a task when the ID is not listed.
-                return null;
+                return Task.CompletedTask;
             }
             return Task.Run(() => chromaBroadcasterClient.SetChromaBroadcasterApp(new Contract.ChromaBroadcasterLib.ChromaBroadcasterApp()
             {
@@ -144,48 +151,52 @@ namespace ChromaBroadcaster.ViewModelLib
         {
             try
             {
+                Contract.ChromaBroadcasterLib.ChromaBroadcaster chromaBroadcaster;
+                // The lock is released before the UI thread is waited on below, so a load running
+                // there cannot wait for it while this one waits for the UI thread.
                 lock (SyncRoot)
                 {
                     // Runs on every load, so the commands are rebuilt and the hub is started again
                     // each time.
                     Initialize();
-                    var chromaBroadcaster = chromaBroadcasterClient.GetChromaBroadcaster();
-                    if (chromaBroadcaster == null)
+                    chromaBroadcaster = chromaBroadcasterClient.GetChromaBroadcaster();
+                }
+                if (chromaBroadcaster == null)
+                {
+                    Logger.WriteLine("chromaBroadcaster is null from api");
+                    return null;
+                }
+                // The global switch counts as on only when State is exactly 1.
+                IsChromaBroadcasterEnabled = chromaBroadcaster.State == 1;
+                // Send blocks until the UI thread has run this, because the bound collection
+                // must be changed there.
+                uiContext.Send(_ =>
+                {
+                    chromaBroadcaster.Apps.ForEach(app =>
                     {
-                        Logger.WriteLine("chromaBroadcaster is null from api");
-                        return null;
-                    }
-                    // The global switch counts as on only when State is exactly 1.
-                    IsChromaBroadcasterEnabled = chromaBroadcaster.State == 1;
-                    // Send blocks until the UI thread has run this, because the bound collection
-                    // must be changed there; the lock stays held meanwhile.
-                    uiContext.Send(_ =>
-                    {
-                        chromaBroadcaster.Apps.ForEach(app =>
+                        // Apps are only ever added, matched by ID, and only when their
+                        // executable file exists; entries already listed are never removed or
+                        // refreshed here.
+                        if (!AppList.Any(x => x.Id.Equals(app.ID)) && File.Exists(app.Path))
                         {
-                            // Apps are only ever added, matched by ID, and only when their
-                            // executable file exists; entries already listed are never removed or
-                            // refreshed here.
-                            if (!AppList.Any(x => x.Id.Equals(app.ID)) && File.Exists(app.Path))
-                            {
-                                AppList.Add(new ChromaBroadcasterApp(app));
-                            }
-                        });
-                    }, null);
-                    // The task is started here and returned so callers can observe it; a null
-                    // return means the status could not be read.
-                    Task processing = new Task(async () =>
-                    {
-                        // The loop walks a copy, so the collection can change while the status
-                        // calls are awaited.
-                        foreach (ChromaBroadcasterApp x in appList.ToList())
-                        {
-                            x.IsAppBroadcasting = await chromaBroadcasterClient.GetBroadcastingStatus(x.AppName);
+                            AppList.Add(new ChromaBroadcasterApp(app));
                         }
                     });
-                    processing.Start();
-                    return processing;
-                }
+                }, null);
+                // The task is started here and returned so callers can observe it; it completes
+                // when every status has been read. A null return means the state could not be
+                // read.
+                Task<Task> processing = new Task<Task>(async () =>
+                {
+                    // The loop walks a copy, so the collection can change while the status
+                    // calls are awaited.
+                    foreach (ChromaBroadcasterApp x in appList.ToList())
+                    {
+                        x.IsAppBroadcasting = await chromaBroadcasterClient.GetBroadcastingStatus(x.AppName);
+                    }
+                });
+                processing.Start();
+                return processing.Unwrap();
             }
             catch (Exception ex)
             {

@@ -41,11 +41,10 @@ namespace ChromaStudio.ChromaBroadCasterLib
         private int rotatedAngle = 0;
         private uint regionId = 0;
         /// <summary>
-        /// Static, so every instance shares one source. Unloading any instance cancels and disposes
-        /// it, which stops the frame loop of every instance until the next Loaded creates a new
-        /// one.
+        /// One per instance: unloading an app cancels and disposes its own source, which stops its
+        /// frame loop until the next Loaded creates a new one.
         /// </summary>
-        private static CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationToken = new CancellationTokenSource();
         private ChromaBroadcasterApp chromaBroadcastApp;
 
 
@@ -80,13 +79,21 @@ namespace ChromaStudio.ChromaBroadCasterLib
             {
                 _cancellationToken = new CancellationTokenSource();
                 // The task only hops back onto the dispatcher, so GetFrame and every Fill it sets
-                // run on the UI thread. The token is read from the static field when the
-                // dispatched action runs.
+                // run on the UI thread. The token is taken here, so an unload before the
+                // dispatched action runs cancels it. A failing frame call is logged there.
+                CancellationToken token = _cancellationToken.Token;
                 Task.Factory.StartNew(() =>
                 {
                     Dispatcher.Invoke(new Action(async () =>
                     {
-                        await GetFrame(_cancellationToken.Token);
+                        try
+                        {
+                            await GetFrame(token);
+                        }
+                        catch (Exception ex)
+                        {
+                            RzLogger.WriteLine("Exception in GetFrame of Chroma Broadcaster: " + ex);
+                        }
                     }));
                 });
             }
@@ -157,17 +164,24 @@ namespace ChromaStudio.ChromaBroadCasterLib
                 this.SetImageBasedOnModel(this.chromaBroadcastApp);
 
                 // The broadcasting status is queried off the UI thread. Only the visibility change
-                // is marshalled back through the Dispatcher.
+                // is marshalled back through the Dispatcher; a failing query is logged.
                 var statusTask = new Task(async () =>
                 {
-                    ChromaBroadcasterClient chromaBroadCaster = new ChromaBroadcasterClient();
-
-                    this.chromaBroadcastApp.IsBroadcasting = await chromaBroadCaster.GetBroadcastingStatus(this.chromaBroadcastApp.Name);
-
-                    this.Dispatcher.Invoke(() =>
+                    try
                     {
-                        this.UnReachableText.Visibility = this.chromaBroadcastApp.IsBroadcasting ? Visibility.Collapsed : Visibility.Visible;
-                    });
+                        ChromaBroadcasterClient chromaBroadCaster = new ChromaBroadcasterClient();
+
+                        this.chromaBroadcastApp.IsBroadcasting = await chromaBroadCaster.GetBroadcastingStatus(this.chromaBroadcastApp.Name);
+
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            this.UnReachableText.Visibility = this.chromaBroadcastApp.IsBroadcasting ? Visibility.Collapsed : Visibility.Visible;
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        RzLogger.WriteLine("Exception in broadcasting status of Chroma Broadcaster: " + ex);
+                    }
                 });
                 statusTask.Start();
             }

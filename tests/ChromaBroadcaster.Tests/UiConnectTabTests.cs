@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -40,6 +41,9 @@ namespace ChromaBroadcaster.Tests
                     Assert.True(tab.IsChromaBroadcasterEnabled);
                     Assert.True(await Until(() => tab.AppList[0].IsAppBroadcasting));
                     Assert.False(tab.AppList[1].IsAppBroadcasting);
+                    tab.AppList[0].IsAppBroadcasting = false;
+                    await tab.OnLoad(); // completes once every app's status is read
+                    Assert.True(tab.AppList[0].IsAppBroadcasting);
 
                     tab.IsChromaBroadcasterEnabled = false;
                     tab.ChromaConnectStateChangedCommand.Execute(null);
@@ -78,6 +82,85 @@ namespace ChromaBroadcaster.Tests
                     Directory.Delete(folder, true);
                 }
             }
+        }
+
+        // U2: a hub status change loads on a worker thread while the UI thread loads too; both finish.
+        [Fact]
+        public async Task LoadsOnAWorkerAndTheUiThreadAtOnce()
+        {
+            using (var host = new ServiceTestHost())
+            using (var ui = new UiThread())
+            {
+                Environment.SetEnvironmentVariable(ServiceAddress.Setting, new Uri(host.Http.BaseAddress, "/").ToString());
+                var vm = new ChromabroadcasterViewModel(ui);
+                try
+                {
+                    vm.SelectedTabIndex = 1;
+                    var tab = vm.ChromaConnectDataContext;
+                    var uiLoaded = new TaskCompletionSource<bool>();
+                    Task workerLoad = null;
+                    ui.Post(_ =>
+                    {
+                        ui.SendWaiting.Reset();
+                        workerLoad = Task.Run(() => tab.OnLoad());
+                        ui.SendWaiting.Wait(10000); // the worker's load now waits for the UI thread
+                        tab.OnLoad();
+                        uiLoaded.SetResult(true);
+                    }, null);
+                    Assert.True(await Until(() => uiLoaded.Task.IsCompleted && workerLoad.IsCompleted));
+                    Assert.Empty(ui.Errors);
+                }
+                finally
+                {
+                    vm.UnLoadedCommand.Execute(null);
+                    ChromaBroadcasterHubClient.Instance().Stop();
+                    Environment.SetEnvironmentVariable(ServiceAddress.Setting, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A UI thread: runs what is posted or sent to it one at a time; a Send from that thread
+        /// runs at once.
+        /// </summary>
+        private sealed class UiThread : SynchronizationContext, IDisposable
+        {
+            private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+            private readonly Thread thread;
+            public readonly ManualResetEventSlim SendWaiting = new ManualResetEventSlim();
+            public readonly ConcurrentQueue<Exception> Errors = new ConcurrentQueue<Exception>();
+
+            public UiThread()
+            {
+                thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (Action action in queue.GetConsumingEnumerable())
+                    {
+                        try { action(); } catch (Exception ex) { Errors.Enqueue(ex); }
+                    }
+                }) { IsBackground = true };
+                thread.Start();
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Thread.CurrentThread == thread)
+                {
+                    d(state);
+                    return;
+                }
+                using (var done = new ManualResetEventSlim())
+                {
+                    queue.Add(() => { try { d(state); } finally { done.Set(); } });
+                    SendWaiting.Set();
+                    done.Wait();
+                }
+            }
+
+            public void Dispose() => queue.CompleteAdding();
         }
 
         private static string Json(string s) => Newtonsoft.Json.JsonConvert.SerializeObject(s);
