@@ -65,8 +65,8 @@ namespace ChromabroadcasterLib
         #region Set Bottom Product Name
         private void SetBottomProductBarText()
         {
-            var mw = Application.Current as Application;
-            var pName = UtilityFunctions.FindElementByName<TextBlock>(mw.MainWindow, "txtProductName");
+            var app = Application.Current;
+            var pName = UtilityFunctions.FindElementByName<TextBlock>(app.MainWindow, "txtProductName");
             if (pName != null)
             {
                 // Index 0 is the apps tab; every other index, including -1, shows the module name.
@@ -198,11 +198,11 @@ namespace ChromabroadcasterLib
         {
             try
             {
-                TabItem objTemp = TbPluginSubMenu.SelectedItem as TabItem;
+                TabItem selectedTabItem = TbPluginSubMenu.SelectedItem as TabItem;
                 UserNavigationModel objNavigationHistory = new UserNavigationModel();
                 // The navigation menu entry is whichever key in the plug-in dictionary maps to 21.
                 objNavigationHistory.MenuItem = UtilityFunctions.pluginListDictionary.Where(p => p.Value == 21).Select(p => p.Key).FirstOrDefault();
-                objNavigationHistory.SubMenuItem = objTemp.Header.ToString();
+                objNavigationHistory.SubMenuItem = selectedTabItem.Header.ToString();
                 objNavigationHistory.SubMenuItemIndex = TbPluginSubMenu.SelectedIndex;
                 objNavigationHistory.IsCurrent = true;
                 objNavigationHistory.DeviceName = Constants.IXTELIN_CHROMABROADCASTER_MODULE;
