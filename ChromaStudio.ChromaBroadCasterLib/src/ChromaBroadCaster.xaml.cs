@@ -44,32 +44,32 @@ namespace ChromaStudio.ChromaBroadCasterLib
         /// One per instance: unloading an app cancels and disposes its own source, which stops its
         /// frame loop until the next Loaded creates a new one.
         /// </summary>
-        private CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private ChromaBroadcasterApp chromaBroadcastApp;
 
 
-        private readonly LightingsHub _lighitngClient;
+        private readonly LightingsHub _lightingClient;
         #endregion Constants
 
-        private IEnumerable<System.Windows.Shapes.Path> allDeviceLEDLEDProperty = null;
+        private IEnumerable<System.Windows.Shapes.Path> selectableLEDs = null;
 
         #region Constructors
 
         public ChromaBroadCaster()
         {
             InitializeComponent();
-            _lighitngClient = LightingsHub.Instance();
+            _lightingClient = LightingsHub.Instance();
             this.Loaded += DeviceLoaded;
             this.Unloaded += DeviceUnloaded;
 		}
 
         private void DeviceUnloaded(object sender, RoutedEventArgs e)
         {
-            if (_cancellationToken != null)
+            if (_cancellationTokenSource != null)
             {
-                _cancellationToken.Cancel();
-                _cancellationToken.Dispose();
-                _cancellationToken = null;
+                _cancellationTokenSource.Cancel();
+                _cancellationTokenSource.Dispose();
+                _cancellationTokenSource = null;
             }
         }
 
@@ -77,11 +77,11 @@ namespace ChromaStudio.ChromaBroadCasterLib
         {
             try
             {
-                _cancellationToken = new CancellationTokenSource();
+                _cancellationTokenSource = new CancellationTokenSource();
                 // The task only hops back onto the dispatcher, so GetFrame and every Fill it sets
                 // run on the UI thread. The token is taken here, so an unload before the
                 // dispatched action runs cancels it. A failing frame call is logged there.
-                CancellationToken token = _cancellationToken.Token;
+                CancellationToken token = _cancellationTokenSource.Token;
                 Task.Factory.StartNew(() =>
                 {
                     Dispatcher.Invoke(new Action(async () =>
@@ -123,20 +123,20 @@ namespace ChromaStudio.ChromaBroadCasterLib
                 // region, so each app on the canvas polls only its own frame.
                 var objConnectedDevice = (this.DataContext as ChromaStudioVM).ChromaConnectedDevices.FirstOrDefault(x => x.Product_ID == ChromaBroadcasterProductId && x.RegionId == this.regionId);
                 if (objConnectedDevice == null) { return; }
-                var frame = await _lighitngClient.GetFrame(objConnectedDevice.ConvertDevice());
+                var frame = await _lightingClient.GetFrame(objConnectedDevice.ConvertDevice());
                 if (frame == null) { RzLogger.WriteLine("ChromaConnect GetFrame: frame is null"); return; }
                 foreach (var currFrame in frame)
                 {
                     // Frame colours go onto the non-LED paths (IsLEDProperty false) at the frame's
                     // row and column. Tag -1 paths are skipped, and only the first match is
                     // painted.
-                    var leds = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).Where(c => Convert.ToInt16(c.GetValue(LED.TagNumber)) != -1 && !Convert.ToBoolean(c.GetValue(LED.IsLEDProperty)) && Convert.ToInt16(c.GetValue(LED.Row)) == currFrame.Row && Convert.ToInt16(c.GetValue(LED.Column)) == currFrame.Col);
+                    var displayPaths = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).Where(c => Convert.ToInt16(c.GetValue(LED.TagNumber)) != -1 && !Convert.ToBoolean(c.GetValue(LED.IsLEDProperty)) && Convert.ToInt16(c.GetValue(LED.Row)) == currFrame.Row && Convert.ToInt16(c.GetValue(LED.Column)) == currFrame.Col);
                     
-                    if (leds != null && leds.Any())
+                    if (displayPaths != null && displayPaths.Any())
                     {
                         var colorBrush = new SolidColorBrush();
                         colorBrush.Color = Color.FromArgb(currFrame.Color.Alpha, currFrame.Color.Red, currFrame.Color.Green, currFrame.Color.Blue);
-                        leds.FirstOrDefault().Fill = colorBrush;
+                        displayPaths.FirstOrDefault().Fill = colorBrush;
                     }
                 }
                 await Task.Delay(Ixtelin.Synapse3.PreviewEffectUtilities.PreviewDelegate.FrameTime);
@@ -169,9 +169,9 @@ namespace ChromaStudio.ChromaBroadCasterLib
                 {
                     try
                     {
-                        ChromaBroadcasterClient chromaBroadCaster = new ChromaBroadcasterClient();
+                        ChromaBroadcasterClient broadcasterClient = new ChromaBroadcasterClient();
 
-                        this.chromaBroadcastApp.IsBroadcasting = await chromaBroadCaster.GetBroadcastingStatus(this.chromaBroadcastApp.Name);
+                        this.chromaBroadcastApp.IsBroadcasting = await broadcasterClient.GetBroadcastingStatus(this.chromaBroadcastApp.Name);
 
                         this.Dispatcher.Invoke(() =>
                         {
@@ -188,10 +188,10 @@ namespace ChromaStudio.ChromaBroadCasterLib
             // Cached list of selectable LED paths (IsLEDProperty true, tag not -1). SelectLED, the
             // paint and pen tools, undo/redo and GetSelectedLEDs all enumerate it, so
             // IntializeDevice must run before any of them.
-            allDeviceLEDLEDProperty = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).Where(c => Convert.ToBoolean(c.GetValue(LED.IsLEDProperty)) && !(Convert.ToInt16(c.GetValue(LED.TagNumber)) == -1));
+            selectableLEDs = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).Where(c => Convert.ToBoolean(c.GetValue(LED.IsLEDProperty)) && !(Convert.ToInt16(c.GetValue(LED.TagNumber)) == -1));
         }
 
-        private void SetImageBasedOnModel(ChromaBroadcasterApp lightBulb)
+        private void SetImageBasedOnModel(ChromaBroadcasterApp app)
         {
             var icon = (Image)this.ProductChromaBroadCaster.FindName("AppIcon");
             if (icon == null)
@@ -200,7 +200,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
             }
 
             var binding = new Binding();
-            binding.Source = lightBulb.Path;
+            binding.Source = app.Path;
             binding.Converter = new IconToImageSourceConverter();
             icon.SetBinding(Image.SourceProperty, binding);
         }
@@ -714,7 +714,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
 		{
 			DeviceInfo objZone = null;
 			var arrLEDs = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).Where(z => Convert.ToInt16(z.GetValue(LED.TagNumber)) != -1);
-			if (allDeviceLEDLEDProperty.Where(p => Convert.ToBoolean(p.GetValue(LED.CTRl_Selected))).Count() > 0)
+			if (selectableLEDs.Where(p => Convert.ToBoolean(p.GetValue(LED.CTRl_Selected))).Count() > 0)
 			{
 				objZone = new DeviceInfo();
 				objZone.Product_ID = (uint)Convert.ToUInt16(this.ProductChromaBroadCaster.GetValue(LED.ProductId));
@@ -723,7 +723,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
 				objZone.Type = (uint)Convert.ToUInt16(this.ProductChromaBroadCaster.GetValue(LED.ProductType));
 				objZone.Name = this.ProductChromaBroadCaster.GetValue(LED.ProductName).ToString();
 				objZone.LEDs = new List<DeviceLED>();
-				foreach (System.Windows.Shapes.Path objSingleLED in allDeviceLEDLEDProperty.Where(c => Convert.ToBoolean(c.GetValue(LED.CTRl_Selected))))
+				foreach (System.Windows.Shapes.Path objSingleLED in selectableLEDs.Where(c => Convert.ToBoolean(c.GetValue(LED.CTRl_Selected))))
 				{
 					objZone.LEDs.Add(new DeviceLED((int)objSingleLED.GetValue(LED.Row), (int)objSingleLED.GetValue(LED.Column), objSingleLED.GetValue(LED.CurrentEffect)));
 				}
@@ -743,7 +743,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
 		/// </summary>
 		public void SelectLED(double left, double top, Rect selectedArea)
 		{
-			foreach (System.Windows.Shapes.Path childPath in allDeviceLEDLEDProperty)
+			foreach (System.Windows.Shapes.Path childPath in selectableLEDs)
 			{
 				double calculatedTop = 0;
 				double calculatedLeft = 0;
@@ -860,7 +860,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
 
 		public void UpdateEffectOnLightZone(SolidColorBrush effectColor, object appliedEffect)
 		{
-			foreach (System.Windows.Shapes.Path objSingleLED in allDeviceLEDLEDProperty)
+			foreach (System.Windows.Shapes.Path objSingleLED in selectableLEDs)
 			{
 				var defLED = UtilityFunctions.FindVisualChildren<System.Windows.Shapes.Path>(ProductChromaBroadCaster).FirstOrDefault(c => (c.GetValue(LED.TagNumber).Equals(objSingleLED.GetValue(LED.TagNumber)) && !Convert.ToBoolean(c.GetValue(LED.IsLEDProperty))));
                 if (defLED == null) { continue; }
@@ -1005,7 +1005,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         public void SelectLEDForPenTool(double left, double top, Point selectedPoint)
         {
 
-            foreach (System.Windows.Shapes.Path childPath in allDeviceLEDLEDProperty)
+            foreach (System.Windows.Shapes.Path childPath in selectableLEDs)
             {
                 double calculatedTop = 0;
                 double calculatedLeft = 0;
@@ -1056,7 +1056,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         public void SelectLEDForPaintTool(double left, double top, Point selectedPoint)
         {
             var isCursorInsideSelectedLED = false;
-            foreach (System.Windows.Shapes.Path childPath in allDeviceLEDLEDProperty)
+            foreach (System.Windows.Shapes.Path childPath in selectableLEDs)
             {
                 double calculatedTop = 0;
                 double calculatedLeft = 0;
@@ -1118,7 +1118,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
 
         private void SelectAllLEDs()
         {
-            foreach (System.Windows.Shapes.Path childPath in allDeviceLEDLEDProperty)
+            foreach (System.Windows.Shapes.Path childPath in selectableLEDs)
             {
                 childPath.SetValue(LED.IsSelectedProperty, true);
                 Canvas.SetZIndex(childPath, 2);
@@ -1131,7 +1131,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         /// </summary>
         public void HighlightSameEffectLEDForPaintTool(System.Windows.Shapes.Path selectedLED)
         {
-            allDeviceLEDLEDProperty.ToList().ForEach(c =>
+            selectableLEDs.ToList().ForEach(c =>
             {
 
                 if (selectedLED.GetValue(LED.CurrentEffect).GetType() != typeof(string) && selectedLED.GetValue(LED.CurrentEffect).ToString() != string.Empty)
@@ -1181,7 +1181,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
             {
                 foreach (DeviceLED objLED in objDevice.LEDs)
                 {
-                    var selectedLED = allDeviceLEDLEDProperty.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
+                    var selectedLED = selectableLEDs.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
                     if (selectedLED != null)
                     {
                         selectedLED.SetValue(LED.IsSelectedProperty, !Convert.ToBoolean(selectedLED.GetValue(LED.IsSelectedProperty)));
@@ -1198,7 +1198,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         {
             DeviceInfo objDeviceInfo = null;
 
-            if (allDeviceLEDLEDProperty.Where(c => Convert.ToBoolean(c.GetValue(LED.IsSelectedProperty))).Count() > 0)
+            if (selectableLEDs.Where(c => Convert.ToBoolean(c.GetValue(LED.IsSelectedProperty))).Count() > 0)
             {
                 objDeviceInfo = new DeviceInfo();
 
@@ -1208,7 +1208,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
                 objDeviceInfo.Type = (uint)Convert.ToUInt16(this.ProductChromaBroadCaster.GetValue(LED.ProductType));
                 objDeviceInfo.Name = this.ProductChromaBroadCaster.GetValue(LED.ProductName).ToString();
                 objDeviceInfo.LEDs = new List<DeviceLED>();
-                foreach (System.Windows.Shapes.Path objSingleLED in allDeviceLEDLEDProperty.Where(c => Convert.ToBoolean(c.GetValue(LED.IsSelectedProperty))))
+                foreach (System.Windows.Shapes.Path objSingleLED in selectableLEDs.Where(c => Convert.ToBoolean(c.GetValue(LED.IsSelectedProperty))))
                 {
                     objDeviceInfo.LEDs.Add(new DeviceLED((int)objSingleLED.GetValue(LED.Row), (int)objSingleLED.GetValue(LED.Column), objSingleLED.GetValue(LED.CurrentEffect)));
                 }
@@ -1224,7 +1224,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         {
             foreach (DeviceLED objLED in objDevice.LEDs)
             {
-                var objPath = allDeviceLEDLEDProperty.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
+                var objPath = selectableLEDs.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
                 if (objPath != null)
                 {
                     var defLED = ProductChromaBroadCaster.Children.OfType<System.Windows.Shapes.Path>().Where(c => c.GetValue(LED.TagNumber).Equals(objPath.GetValue(LED.TagNumber)) && !Convert.ToBoolean(c.GetValue(LED.IsLEDProperty))).FirstOrDefault();
@@ -1251,7 +1251,7 @@ namespace ChromaStudio.ChromaBroadCasterLib
         {
             foreach (DeviceLED objLED in objDevice.LEDs)
             {
-                var objPath = allDeviceLEDLEDProperty.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
+                var objPath = selectableLEDs.Where(p => Convert.ToInt16(p.GetValue(LED.Row)) == objLED.Row && Convert.ToInt16(p.GetValue(LED.Column)) == objLED.Column).FirstOrDefault();
                 if (objPath != null)
                 {
                     objPath.SetValue(LED.IsMapped, objLED.IsMapped);
