@@ -67,12 +67,12 @@ namespace ChromaApps.ViewModelLib
         #endregion
 
 
-        public ChromaAppsVM(SynchronizationContext uiContext, IChromaSDKClient chromaSDKCLient, IApplicationEventsClient applicationEvent, ILogger logger, IProcessLauncher processLauncher, IUtilityFunction utilityFunction)
+        public ChromaAppsVM(SynchronizationContext uiContext, IChromaSDKClient chromaSDKClient, IApplicationEventsClient applicationEvent, ILogger logger, IProcessLauncher processLauncher, IUtilityFunction utilityFunction)
         {
             _logger = logger;
             _processLauncher = processLauncher;
             _applicationEventsClient = applicationEvent;
-            _chromaSdkClient = chromaSDKCLient;
+            _chromaSdkClient = chromaSDKClient;
             _utilityFunction = utilityFunction;
             this.uiContext = uiContext;
             Initialize();
@@ -102,8 +102,8 @@ namespace ChromaApps.ViewModelLib
         /// <param name="obj"></param>
         private void EnableAppToggle(object obj)
         {
-            var apv = obj as ChromaApp;
-            if (apv == null)
+            var toggledApp = obj as ChromaApp;
+            if (toggledApp == null)
             {
                 _logger.Error("Exception: App is null");
                 return;
@@ -111,14 +111,14 @@ namespace ChromaApps.ViewModelLib
             // The flag is set before SetAppState so the update event that follows skips the reload
             // and keeps the toggled item as it is. It is set even when the lookup below fails.
             isCallbackFromUIAction = true;
-            var appTobeChanged = AllChromaApps.FirstOrDefault(x => x.Id.Equals(apv.Id, StringComparison.InvariantCultureIgnoreCase));
+            var appTobeChanged = AllChromaApps.FirstOrDefault(x => x.Id.Equals(toggledApp.Id, StringComparison.InvariantCultureIgnoreCase));
             if (appTobeChanged == null)
             {
                 _logger.Error("Exception: App does not exist in list");
                 return;
             }
-            appTobeChanged.Enabled = apv.Enabled;
-            _chromaSdkClient.SetAppState(apv.Id, apv.Enabled);
+            appTobeChanged.Enabled = toggledApp.Enabled;
+            _chromaSdkClient.SetAppState(toggledApp.Id, toggledApp.Enabled);
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace ChromaApps.ViewModelLib
                 }
 
                 // Is Email Address
-                if (System.Text.RegularExpressions.Regex.IsMatch(url.ToString(), @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(url, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"))
                 {
                     var mailto = "mailto:" + url;
                     _processLauncher.Start(mailto);
@@ -409,15 +409,15 @@ namespace ChromaApps.ViewModelLib
                     _chromaSdkClient.SetAppList(idList);
                     IgnoreAppUpdateEvent = false;
                     // Sorting is done here internally instead of SetAppList event call from the backend. This will remove latency and improve performance in triggering event.
-                    var item = _chromaSdkClient.GetListSync();
-                    _logger.WriteLine("chromaSDK.ChromaApplications.Count" + item?.ChromaApplications?.Count);
-                    if (item != null && item.ChromaApplications != null)
+                    var chromaSDK = _chromaSdkClient.GetListSync();
+                    _logger.WriteLine("chromaSDK.ChromaApplications.Count" + chromaSDK?.ChromaApplications?.Count);
+                    if (chromaSDK != null && chromaSDK.ChromaApplications != null)
                     {
-                        for (int i = 0; i < item.ChromaApplications.Count; i++)
+                        for (int i = 0; i < chromaSDK.ChromaApplications.Count; i++)
                         {
                             // Ids are compared here with the default exact match, unlike the
                             // case-insensitive comparisons elsewhere in this class.
-                            var replaceitem = AllChromaApps.FirstOrDefault(x => x.Id.Equals(item.ChromaApplications[i].Id));
+                            var replaceitem = AllChromaApps.FirstOrDefault(x => x.Id.Equals(chromaSDK.ChromaApplications[i].Id));
                             var currentIndex = AllChromaApps.IndexOf(replaceitem);
                             // An app not present in AllChromaApps gives index -1 and is skipped,
                             // and positions past the end of the collection are ignored.

@@ -238,9 +238,9 @@ namespace ChromaAppsControlLib
             {
                 if (source.TemplatedParent != null)
                 {
-                    if (source.TemplatedParent is ToggleButton eType)
+                    if (source.TemplatedParent is ToggleButton toggleButton)
                     {
-                        ignorePopupClick = eType.Tag?.ToString() == "IsViewPopupElement" ? false : true;
+                        ignorePopupClick = toggleButton.Tag?.ToString() == "IsViewPopupElement" ? false : true;
                     }
                 }
                 else if (source is TextBlock)
