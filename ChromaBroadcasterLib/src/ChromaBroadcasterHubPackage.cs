@@ -21,18 +21,18 @@ namespace ChromaBroadcasterLib
         public void RegisterServices(Container container)
         {
             // Register the IDeviceInstance. Specify the class you want to return as its implementation.
-            var chromaBroadcasterDeviceContainer = Lifestyle.Singleton.CreateRegistration<ChromaBroadcasterDeviceInstance>(container);
+            var chromaBroadcasterDeviceRegistration = Lifestyle.Singleton.CreateRegistration<ChromaBroadcasterDeviceInstance>(container);
             // Registered under its concrete type and appended to the IDeviceInstance collection
             // through the same registration object, so both resolve to one shared singleton.
-            container.AddRegistration(typeof(ChromaBroadcasterDeviceInstance), chromaBroadcasterDeviceContainer);
-            container.AppendToCollection(typeof(IDeviceInstance), chromaBroadcasterDeviceContainer);
+            container.AddRegistration(typeof(ChromaBroadcasterDeviceInstance), chromaBroadcasterDeviceRegistration);
+            container.AppendToCollection(typeof(IDeviceInstance), chromaBroadcasterDeviceRegistration);
 
             // Register the IConfiguratorFeatures. Specify the class you want to return as its implementation.
-            var chromaBroadcasterFeaturesContainer = Lifestyle.Singleton.CreateRegistration<ChromaBroadcasterFeatureList>(container);
+            var chromaBroadcasterFeaturesRegistration = Lifestyle.Singleton.CreateRegistration<ChromaBroadcasterFeatureList>(container);
             // Same pattern as the device instance: one singleton serves the concrete type and the
             // IConfiguratorFeatures collection.
-            container.AddRegistration(typeof(ChromaBroadcasterFeatureList), chromaBroadcasterFeaturesContainer);
-            container.AppendToCollection(typeof(IConfiguratorFeatures), chromaBroadcasterFeaturesContainer);
+            container.AddRegistration(typeof(ChromaBroadcasterFeatureList), chromaBroadcasterFeaturesRegistration);
+            container.AppendToCollection(typeof(IConfiguratorFeatures), chromaBroadcasterFeaturesRegistration);
 
             container.Register<ChromaBroadcasterFeatureImpl>(Lifestyle.Singleton);
             container.Register<ChromaBroadcasterProfileToDevice>(Lifestyle.Singleton);

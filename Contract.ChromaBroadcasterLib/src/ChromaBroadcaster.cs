@@ -40,8 +40,7 @@ namespace Contract.ChromaBroadcasterLib
 
         public ChromaBroadcaster Clone()
         {
-            ChromaBroadcaster clone = System.ObjectExtensions.Copy(this);
-            return clone;
+            return System.ObjectExtensions.Copy(this);
         }
 
         /// <summary>
@@ -62,11 +61,11 @@ namespace Contract.ChromaBroadcasterLib
 
         public override bool Equals(object obj)
         {
-            ChromaBroadcaster app = obj as ChromaBroadcaster;
-            if (null == app)
+            ChromaBroadcaster broadcaster = obj as ChromaBroadcaster;
+            if (null == broadcaster)
                 return false;
             else
-                return Equals(app);
+                return Equals(broadcaster);
         }
 
         /// <summary>

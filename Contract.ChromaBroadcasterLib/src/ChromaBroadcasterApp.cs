@@ -72,8 +72,7 @@ namespace Contract.ChromaBroadcasterLib
 
         public ChromaBroadcasterApp Clone()
         {
-            ChromaBroadcasterApp clone = System.ObjectExtensions.Copy(this);
-            return clone;
+            return System.ObjectExtensions.Copy(this);
         }
 
         /// <summary>

@@ -86,8 +86,7 @@ namespace Contract.ChromaBroadcasterLib
 
         public ChromaSDKData Clone()
         {
-            ChromaSDKData clone = System.ObjectExtensions.Copy(this);
-            return clone;
+            return System.ObjectExtensions.Copy(this);
         }
 
         /// <summary>

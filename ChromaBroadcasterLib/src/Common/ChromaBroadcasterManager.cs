@@ -30,7 +30,7 @@ namespace ChromaBroadcasterLib.Common
         private readonly IConfiguratorManager _configManager;
         private readonly ISystemEvents _systemEvents;
         private readonly IChromaBroadcasterDeviceDetection _chromaDeviceDetection;
-        private readonly IThreadSafeList<ConnectedDevice> _connnectedDevices;
+        private readonly IThreadSafeList<ConnectedDevice> _connectedDevices;
         private readonly global::Common.LightingLib.ILightingEffectsManager _lightingEffectsManager;
         private readonly IChromaSDKManager _chromaSDKManager;
         private readonly IChromaBroadcasterStorage _dataStorage;
@@ -58,7 +58,7 @@ namespace ChromaBroadcasterLib.Common
             _configManager = configManager;
             _chromaDeviceDetection = chromaDeviceDetection;
             _lightingEffectsManager = lightingEffectsManager;
-            _connnectedDevices = connectedDevices;
+            _connectedDevices = connectedDevices;
             _systemEvents = systemEvents;
             _chromaSDKManager = chromaSDKManager;
             _dataStorage = dataStorage;
@@ -232,7 +232,7 @@ namespace ChromaBroadcasterLib.Common
         {
             Contract.Common.Device device = this._chromaDeviceDetection?.GetChromaBroadcasterDevice();
 
-            if (device != null && !this._connnectedDevices.List.Any(x => x.Device.Handle.Equals(device.Handle)))
+            if (device != null && !this._connectedDevices.List.Any(x => x.Device.Handle.Equals(device.Handle)))
             {
                 this._deviceDetection?.DeviceAddedNative(device.Product_ID, device.Edition_ID, device.Handle);
             }
@@ -246,7 +246,7 @@ namespace ChromaBroadcasterLib.Common
         {
             Contract.Common.Device device = this._chromaDeviceDetection?.GetChromaBroadcasterDevice();
 
-            if (device != null && this._connnectedDevices.List.Any(x => x.Device.Handle == device.Handle))
+            if (device != null && this._connectedDevices.List.Any(x => x.Device.Handle == device.Handle))
             {
                 this._deviceDetection?.DeviceRemovedNative(device.Product_ID, device.Edition_ID, device.Handle);
             }
@@ -284,7 +284,7 @@ namespace ChromaBroadcasterLib.Common
             {
                 // Effects are refreshed with the connected list's Device instance rather than the
                 // newly detected one.
-                ConnectedDevice connectedDevice = this._connnectedDevices.List.FirstOrDefault(x => x.Device.Handle.Equals(chromaDevice.Handle));
+                ConnectedDevice connectedDevice = this._connectedDevices.List.FirstOrDefault(x => x.Device.Handle.Equals(chromaDevice.Handle));
 
                 if (connectedDevice != null)
                 {

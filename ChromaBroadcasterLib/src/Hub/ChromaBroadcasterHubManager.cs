@@ -29,10 +29,10 @@ namespace ChromaBroadcasterLib.Hub
         /// Until the first client connects, _context is null and status changes are dropped. The
         /// field is read into a local first so one call uses a single value.
         /// </summary>
-        public void ChromaBroadcasterStatusChanged(Contract.ChromaBroadcasterLib.ChromaBroadcasterStatus stats)
+        public void ChromaBroadcasterStatusChanged(Contract.ChromaBroadcasterLib.ChromaBroadcasterStatus status)
         {
             IHubContext context = this._context;
-            context?.Clients.All.OnChromaBroadcasterStatusChanged(stats);
+            context?.Clients.All.OnChromaBroadcasterStatusChanged(status);
         }
 
         public void OnConnected(string connectionid)
