@@ -131,8 +131,10 @@ namespace Microsoft.AspNet.SignalR.Hosting
             SignalRConnection connection;
             if (Manager.Connections.TryRemove(Token(request), out connection))
             {
-                connection.Close();
+                // The client's stop returns once its pending poll is answered, so the hubs hear of
+                // the disconnect before Close answers it.
                 await RaiseAsync(connection, hub => hub.OnDisconnected(true));
+                connection.Close();
             }
         }
 
